@@ -59,286 +59,271 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* EncodePointer(void* _Ptr);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int __CxxQueryExceptionSize();
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxDetectRethrow(void* p0);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_set_default_decoder_parameters(opj_dparameters* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_dinfo* opj_create_decompress(CODEC_FORMAT p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int cio_tell(opj_cio* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_image* opj_image_create(int p0, opj_image_comptparm* p1, COLOR_SPACE p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_event_mgr* opj_set_event_mgr(opj_common_struct* p0, opj_event_mgr* p1, void* p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_setup_encoder(opj_cinfo* p0, opj_cparameters* p1, opj_image* p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_image* opj_decode(opj_dinfo* p0, opj_cio* p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_setup_decoder(opj_dinfo* p0, opj_dparameters* p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int opj_encode(opj_cinfo* p0, opj_cio* p1, opj_image* p2, sbyte* p3);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_cio_close(opj_cio* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_set_default_encoder_parameters(opj_cparameters* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_image_destroy(opj_image* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_destroy_compress(opj_cinfo* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void opj_destroy_decompress(opj_dinfo* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_cinfo* opj_create_compress(CODEC_FORMAT p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe opj_cio* opj_cio_open(opj_common_struct* p0, byte* p1, int p2);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _invalid_parameter_noinfo_noreturn();
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ApiResult JpegLsDecode(void* p0, uint p1, void* p2, uint p3, JlsParameters* p4, sbyte* p5);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __ExceptionPtrDestroy(void* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0, uint p1);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ApiResult JpegLsEncode(void* p0, uint p1, uint* p2, void* p3, uint p4, JlsParameters* p5, sbyte* p6);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* @new(uint p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void DeleteSized(void* p0, uint p1);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_destroy(__std_exception_data* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe jpeg_error_mgr* jpeg12_std_error(jpeg_error_mgr* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg12_read_header(jpeg_decompress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_simple_lossless(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_set_defaults(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_start_compress(jpeg_compress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_CreateDecompress(jpeg_decompress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_destroy_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg12_start_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_finish_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_set_quality(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_CreateCompress(jpeg_compress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_calc_output_dimensions(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_set_colorspace(jpeg_compress_struct* p0, J_COLOR_SPACE p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_simple_progression(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg12_read_scanlines(jpeg_decompress_struct* p0, short** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg12_write_scanlines(jpeg_compress_struct* p0, short** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg12_destroy_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_calc_output_dimensions(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg16_start_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_simple_progression(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg16_write_scanlines(jpeg_compress_struct* p0, ushort** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_set_defaults(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_destroy_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg16_read_scanlines(jpeg_decompress_struct* p0, ushort** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_start_compress(jpeg_compress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_finish_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_set_quality(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_set_colorspace(jpeg_compress_struct* p0, J_COLOR_SPACE p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_destroy_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe jpeg_error_mgr* jpeg16_std_error(jpeg_error_mgr* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_CreateDecompress(jpeg_decompress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg16_read_header(jpeg_decompress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_simple_lossless(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg16_CreateCompress(jpeg_compress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe jpeg_error_mgr* jpeg8_std_error(jpeg_error_mgr* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_CreateDecompress(jpeg_decompress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_calc_output_dimensions(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_destroy_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg8_read_header(jpeg_decompress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int jpeg8_start_decompress(jpeg_decompress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_set_defaults(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_set_quality(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg8_write_scanlines(jpeg_compress_struct* p0, byte** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_start_compress(jpeg_compress_struct* p0, int p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_finish_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_CreateCompress(jpeg_compress_struct* p0, int p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_destroy_compress(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint jpeg8_read_scanlines(jpeg_decompress_struct* p0, byte** p1, uint p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_set_colorspace(jpeg_compress_struct* p0, J_COLOR_SPACE p1);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_simple_lossless(jpeg_compress_struct* p0, int p1, int p2);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void jpeg8_simple_progression(jpeg_compress_struct* p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _cexit();
-    [DllImportAttribute("", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void abort();
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void __security_init_cookie();
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
-    [DllImportAttribute("", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [DllImportAttribute("msvcrt", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void terminate();
 
@@ -1176,8 +1161,8 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal static unsafe string GetHandleString(gn* b)
     {
-        // The first 4 bytes of b hold a GCHandle as a 32-bit integer, written by AllocHandle.
-        IntPtr value = new IntPtr(*(int*)b);
+        // The first pointer-sized word of b holds a GCHandle, written by AllocHandle.
+        IntPtr value = *(IntPtr*)b;
         GCHandle gchandle = (GCHandle)value;
         return (string)gchandle.Target;
     }
@@ -1186,7 +1171,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe gn* SetHandleString(gn* b, string t)
     {
-        IntPtr value = new IntPtr(*(int*)b);
+        IntPtr value = *(IntPtr*)b;
         GCHandle gchandle = (GCHandle)value;
         gchandle.Target = t;
         return b;
@@ -1196,13 +1181,13 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void FreeHandle(gn* b)
     {
-        IntPtr value = new IntPtr(*(int*)b);
+        IntPtr value = *(IntPtr*)b;
         GCHandle gchandle = (GCHandle)value;
         // The word is zeroed after Free so it no longer names a released handle. Each AllocHandle
         // needs exactly one FreeHandle, as ConstructLanguageSupport and DestroyLanguageSupport
         // pair them.
         gchandle.Free();
-        *(int*)b = 0;
+        *(IntPtr*)b = IntPtr.Zero;
     }
 
     [DebuggerStepThrough]
@@ -1212,7 +1197,7 @@ internal partial class Module1
         // The handle starts with a null target; SetHandleString fills it in later.
         GCHandle gchandle = GCHandle.Alloc(null);
         IntPtr value = (IntPtr)gchandle;
-        *(int*)b = (int)value.ToPointer();
+        *(IntPtr*)b = value;
         return b;
     }
 

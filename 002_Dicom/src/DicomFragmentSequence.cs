@@ -1,0 +1,12 @@
+namespace Dicom
+{
+    public abstract class DicomFragmentSequence
+    {
+        protected DicomFragmentSequence(DicomTag tag)
+        {
+            Tag = tag;
+        }
+
+        public DicomTag Tag { get; }
+    }
+}
