@@ -13,15 +13,53 @@ public unsafe class HelperTests
     }
 
     [Fact]
-    public void Short_string_is_read_in_place()
+    public void String_is_read_in_place_below_capacity_16_else_from_the_heap()
     {
         byte* value = stackalloc byte[24];
         *(int*)(value + 20) = 15;
         Assert.False(Module1.UsesHeapBuffer((std.dd*)value));
         Assert.Equal((IntPtr)value, (IntPtr)Module1.GetStringPointer((std.dd*)value));
 
+        sbyte* characters = Module1.AllocateChars(null, 17);
+        *(int*)value = (int)characters;
         *(int*)(value + 20) = 16;
         Assert.True(Module1.UsesHeapBuffer((std.dd*)value));
+        Assert.Equal((IntPtr)characters, (IntPtr)Module1.GetStringPointer((std.dd*)value));
+    }
+
+    [Fact]
+    public void Allocation_gives_null_for_nothing_and_aligns_large_blocks()
+    {
+        Assert.True(Module1.Allocate(0) == null);
+        Assert.True(Module1.AllocateChars(null, 0) == null);
+        Assert.True((ulong)Module1.Allocate(100) is > 0 and < 1uL << 32);
+
+        foreach (ulong large in new[] { (ulong)Module1.Allocate(4096), (ulong)Module1.AllocateChars(null, 5000) })
+        {
+            Assert.Equal(0uL, large % 32);
+            ulong block = *(uint*)(large - 4);
+            Assert.InRange(large - block, 4uL, 35uL);
+        }
+    }
+
+    [Fact]
+    public void Empty_exception_ptr_copies_as_empty()
+    {
+        IntPtr* empty = stackalloc IntPtr[2] { IntPtr.Zero, IntPtr.Zero };
+        IntPtr* copy = stackalloc IntPtr[2] { 1, 2 };
+        Assert.True(Module1.CopyExceptionPtr((std.exception_ptr*)copy, (std.exception_ptr*)empty) == copy);
+        Assert.Equal(IntPtr.Zero, copy[0] | copy[1]);
+        Module1.DestroyExceptionPtr((std.exception_ptr*)copy);
+        Assert.Equal(IntPtr.Zero, copy[0] | copy[1]);
+    }
+
+    [Fact]
+    public void Native_guid_is_read_field_by_field()
+    {
+        var expected = Guid.NewGuid();
+        byte* native = (byte*)Module1.Allocate(16);
+        expected.ToByteArray().CopyTo(new Span<byte>(native, 16));
+        Assert.Equal(expected, Module1.ToGuid((_GUID*)native));
     }
 
     [Fact]

@@ -28,6 +28,20 @@ internal partial class Module1
     [FixedAddressValueType]
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
 
+    static unsafe Module1()
+    {
+        c.LanguageSupport languageSupport;
+        ConstructLanguageSupport(&languageSupport);
+        try
+        {
+            Initialize(&languageSupport);
+        }
+        finally
+        {
+            DestroyLanguageSupport(&languageSupport);
+        }
+    }
+
     // This module always has the process exit list and the C runtime to set up.
     internal static bool pw()
     {

@@ -143,6 +143,7 @@ internal partial class Module1
     [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ApiResult JpegLsEncode(void* p0, uint p1, uint* p2, void* p3, uint p4, JlsParameters* p5, sbyte* p6);
+    [DllImportAttribute("msvcrt")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* @new(uint p0);
