@@ -37,8 +37,8 @@ public unsafe class ModuleTests
 
     private static int RegisterProcess(delegate*<void> func)
     {
-        fixed (uint* size = &Module1.lk)
-        fixed (delegate*<void>** end = &Module1.ln, begin = &Module1.lj)
+        fixed (uint* size = &Module1.__exit_list_size_m)
+        fixed (delegate*<void>** end = &Module1.__onexitend_m, begin = &Module1.__onexitbegin_m)
         {
             return Module1._atexit_helper(func, size, end, begin);
         }
@@ -66,10 +66,10 @@ public unsafe class ModuleTests
     public void First_use_loads_the_module()
     {
         Assert.Equal(1, Module1.isModuleLoaded);
-        Assert.Equal(1, Module1.kt);
+        Assert.Equal(1, Module1.loadedDomainCount);
         Assert.True(Module1.__onexitbegin_app_domain != null && Module1.__onexitbegin_app_domain == Module1.__onexitend_app_domain);
-        Assert.True(Module1.lj != null && Module1.lj == Module1.ln);
-        Assert.True(Module1.kw);
+        Assert.True(Module1.__onexitbegin_m != null && Module1.__onexitbegin_m == Module1.__onexitend_m);
+        Assert.True(Module1.nativeRuntimeStarted);
         Assert.True(Module1.LockExists());
     }
 
@@ -126,11 +126,11 @@ public unsafe class ModuleTests
         WithOwnAppDomainList(() =>
         {
             RegisterAppDomain(&Throw);
-            System.Threading.Interlocked.Increment(ref Module1.kt);
+            System.Threading.Interlocked.Increment(ref Module1.loadedDomainCount);
             var error = Assert.Throws<c.ModuleLoadExceptionHandlerException>(() => Module1.Cleanup(null, loadError));
             Assert.Same(loadError, error.InnerException);
             Assert.Equal("exit function", error.NestedException.Message);
-            Assert.Equal(1, Module1.kt);
+            Assert.Equal(1, Module1.loadedDomainCount);
         });
     }
 
@@ -141,19 +141,19 @@ public unsafe class ModuleTests
         RegisterAppDomain(&Last);
         RegisterProcess(&Middle);
         RegisterProcess(&First);
-        System.Threading.Interlocked.Increment(ref Module1.kt);
+        System.Threading.Interlocked.Increment(ref Module1.loadedDomainCount);
         calls.Clear();
 
         Module1.DomainUnload(null, EventArgs.Empty);
         Module1.DomainUnload(null, EventArgs.Empty);
         Assert.Equal("LF", calls.ToString());
-        Assert.True(Module1.kw);
+        Assert.True(Module1.nativeRuntimeStarted);
 
         Module1.ResetUninitialized();
         Module1.DomainUnload(null, EventArgs.Empty);
         Assert.Equal("LFFM", calls.ToString());
-        Assert.Equal(0, Module1.kt);
-        Assert.False(Module1.kw);
+        Assert.Equal(0, Module1.loadedDomainCount);
+        Assert.False(Module1.nativeRuntimeStarted);
         Assert.False(Module1.LockExists());
         Assert.Equal(-1, RegisterAppDomain(&First));
     }

@@ -5,24 +5,24 @@ using System.Runtime.InteropServices;
 internal partial class Module1
 {
     [FixedAddressValueType]
-    internal static int kt;
+    internal static int loadedDomainCount;
     [FixedAddressValueType]
-    internal static bool ks;
+    internal static bool processExitListInitialized;
     [FixedAddressValueType]
-    internal static bool kw;
+    internal static bool nativeRuntimeStarted;
     [FixedAddressValueType]
-    internal static bool kz;
+    internal static bool nativeStartupInitialized;
     [FixedAddressValueType]
-    internal static bool kq;
+    internal static bool isNativeInitialized;
     /// <summary>
     /// The process-wide exit list: begin and end are stored encoded, as for the app-domain list.
     /// </summary>
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* lj;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* ln;
+    internal static unsafe delegate*<void>* __onexitend_m;
     [FixedAddressValueType]
-    internal static uint lk;
+    internal static uint __exit_list_size_m;
     [FixedAddressValueType]
     internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
     [FixedAddressValueType]
@@ -43,33 +43,33 @@ internal partial class Module1
     }
 
     // This module always has the process exit list and the C runtime to set up.
-    internal static bool pw()
+    internal static bool HasProcessExitList()
     {
         return true;
     }
 
-    internal static bool px()
+    internal static bool HasNativeRuntime()
     {
         return true;
     }
 
-    internal static void qa()
+    internal static void InitializeNative()
     {
-        if (pw() && !ks)
+        if (HasProcessExitList() && !processExitListInitialized)
         {
             _initatexit_m();
-            ks = true;
+            processExitListInitialized = true;
         }
-        if (px() && !kz && __scrt_current_native_startup_state == __scrt_native_startup_state.not_initialized)
+        if (HasNativeRuntime() && !nativeStartupInitialized && __scrt_current_native_startup_state == __scrt_native_startup_state.not_initialized)
         {
             __scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
-            kw = true;
-            kz = true;
+            nativeRuntimeStarted = true;
+            nativeStartupInitialized = true;
         }
-        kq = true;
+        isNativeInitialized = true;
     }
 
-    internal static unsafe void qo(c.LanguageSupport* b)
+    internal static unsafe void InitializeModule(c.LanguageSupport* b)
     {
         if (ShouldInitializeNative())
         {
@@ -80,7 +80,7 @@ internal partial class Module1
         InitializeUninitializer(b);
     }
 
-    internal static unsafe void qr()
+    internal static unsafe void UninitializeNative()
     {
         if (IsNativeInitialized())
         {
@@ -88,7 +88,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void re(object value)
+    internal static unsafe void SetLockObject(object value)
     {
         ValueType handle = GetLockHandle();
         if (handle == null)
@@ -102,13 +102,13 @@ internal partial class Module1
         }
     }
 
-    internal static object rf()
+    internal static object GetLockObject()
     {
         ValueType handle = GetLockHandle();
         return handle == null ? null : ((GCHandle)handle).Target;
     }
 
-    internal static unsafe void rg()
+    internal static unsafe void FreeLockHandle()
     {
         ((GCHandle)GetLockHandle()).Free();
         lockHandle = null;
@@ -121,7 +121,7 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        RunExitList(ref lj, ref ln, ref lk);
+        RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size_m);
     }
 
     internal static unsafe void RunExitList(ref delegate*<void>* onexitbegin, ref delegate*<void>* onexitend, ref uint size)

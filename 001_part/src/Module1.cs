@@ -980,13 +980,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldInitializeNative()
     {
-        return (pw() && !ks) || (px() && !kz && (int)(__scrt_current_native_startup_state) == 0);
+        return (HasProcessExitList() && !processExitListInitialized) || (HasNativeRuntime() && !nativeStartupInitialized && (int)(__scrt_current_native_startup_state) == 0);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsNativeInitialized()
     {
-        return kq;
+        return isNativeInitialized;
     }
 
     internal static void ResetModuleLoaded()
@@ -1028,7 +1028,7 @@ internal partial class Module1
     internal static unsafe void InitializeDefaultDomain(c.LanguageSupport* b)
     {
         SetHandleString((gn*)b, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        qa();
+        InitializeNative();
     }
 
     [SecurityCritical]
@@ -1050,16 +1050,17 @@ internal partial class Module1
     {
         // Exit callbacks run first; the flags are cleared only after them.
         _exit_callback();
-        ks = false;
-        if (kw)
+        processExitListInitialized = false;
+        if (nativeRuntimeStarted)
         {
-            // _cexit and the reset of the native startup state happen only while kw is set, and kw
-            // is then cleared, so this runs once. The method returns 0 in every case.
+            // _cexit and the reset of the native startup state happen only while
+            // nativeRuntimeStarted is set, and nativeRuntimeStarted is then cleared, so this runs
+            // once. The method returns 0 in every case.
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.not_initialized;
-            kw = false;
+            nativeRuntimeStarted = false;
         }
-        kz = false;
+        nativeStartupInitialized = false;
         return 0;
     }
 
@@ -1072,13 +1073,14 @@ internal partial class Module1
         // exit callbacks therefore run at most once even if unload is raised again.
         if (isModuleLoaded != 0 && Interlocked.Exchange(ref uninitializedFlag, 1) == 0)
         {
-            // kt is decremented before the callbacks run, but qr is called only afterwards, and
-            // only by the caller that brought kt to zero.
-            bool flag = (Interlocked.Decrement(ref kt) == 0);
+            // loadedDomainCount is decremented before the callbacks run, but UninitializeNative is
+            // called only afterwards, and only by the caller that brought loadedDomainCount to
+            // zero.
+            bool flag = (Interlocked.Decrement(ref loadedDomainCount) == 0);
             InvokeAppExitCallback();
             if (flag)
             {
-                qr();
+                UninitializeNative();
             }
         }
     }
@@ -1091,12 +1093,13 @@ internal partial class Module1
         try
         {
             // Mirrors DomainUnload for a failed load: undo the increment made in Initialize, run
-            // the exit callbacks, and call qr only when kt reaches zero.
-            bool flag = (Interlocked.Decrement(ref kt) == 0);
+            // the exit callbacks, and call UninitializeNative only when loadedDomainCount reaches
+            // zero.
+            bool flag = (Interlocked.Decrement(ref loadedDomainCount) == 0);
             InvokeAppExitCallback();
             if (flag)
             {
-                qr();
+                UninitializeNative();
             }
         }
         catch (Exception ex)
@@ -1125,8 +1128,8 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void Initialize(c.LanguageSupport* b)
     {
-        // flag records whether kt was actually incremented, so Cleanup undoes only an increment
-        // that took place.
+        // flag records whether loadedDomainCount was actually incremented, so Cleanup undoes only
+        // an increment that took place.
         bool flag = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
@@ -1144,10 +1147,10 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref kt);
+                Interlocked.Increment(ref loadedDomainCount);
                 flag = true;
             }
-            qo(b);
+            InitializeModule(b);
         }
         catch (Exception ex)
         {
@@ -1226,9 +1229,9 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe void SetLockHandle(object value)
     {
-        // lockHandle is cleared before re stores the new object.
+        // lockHandle is cleared before SetLockObject stores the new object.
         lockHandle = (void*)0;
-        re(value);
+        SetLockObject(value);
     }
 
     [DebuggerStepThrough]
@@ -1236,7 +1239,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool LockExists()
     {
-        return rf() != null;
+        return GetLockObject() != null;
     }
 
     [DebuggerStepThrough]
@@ -1257,11 +1260,11 @@ internal partial class Module1
     [SecurityCritical]
     internal static void RemoveLockReference()
     {
-        // The release that brings the count to zero calls rg.
+        // The release that brings the count to zero calls FreeLockHandle.
         lockCount = lockCount - 1;
         if (lockCount == 0)
         {
-            rg();
+            FreeLockHandle();
         }
     }
 
@@ -1269,14 +1272,14 @@ internal partial class Module1
     [SecurityCritical]
     internal static void EnterLock()
     {
-        Monitor.Enter(rf());
+        Monitor.Enter(GetLockObject());
     }
 
     [DebuggerStepThrough]
     [SecurityCritical]
     internal static void ExitLock()
     {
-        Monitor.Exit(rf());
+        Monitor.Exit(GetLockObject());
     }
 
     [DebuggerStepThrough]
@@ -1421,9 +1424,9 @@ internal partial class Module1
             // 128 bytes hold 32 four-byte entries, matching the capacity stored below. An empty
             // list starts with begin equal to end.
             IntPtr value = Marshal.AllocHGlobal(128);
-            lj = (delegate*<void>*)EncodePointer(value.ToPointer());
-            ln = lj;
-            lk = 32u;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(value.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size_m = 32u;
             result = 1;
         }
         return result;
