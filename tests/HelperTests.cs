@@ -17,14 +17,14 @@ public unsafe class HelperTests
     {
         byte* value = stackalloc byte[24];
         *(int*)(value + 20) = 15;
-        Assert.False(Module1.UsesHeapBuffer((std.dd*)value));
-        Assert.Equal((IntPtr)value, (IntPtr)Module1.GetStringPointer((std.dd*)value));
+        Assert.False(Module1.UsesHeapBuffer((std._String_val*)value));
+        Assert.Equal((IntPtr)value, (IntPtr)Module1.GetStringPointer((std._String_val*)value));
 
         sbyte* characters = Module1.AllocateChars(null, 17);
         *(int*)value = (int)characters;
         *(int*)(value + 20) = 16;
-        Assert.True(Module1.UsesHeapBuffer((std.dd*)value));
-        Assert.Equal((IntPtr)characters, (IntPtr)Module1.GetStringPointer((std.dd*)value));
+        Assert.True(Module1.UsesHeapBuffer((std._String_val*)value));
+        Assert.Equal((IntPtr)characters, (IntPtr)Module1.GetStringPointer((std._String_val*)value));
     }
 
     [Fact]

@@ -127,7 +127,7 @@ public unsafe class ModuleTests
         {
             RegisterAppDomain(&Throw);
             System.Threading.Interlocked.Increment(ref Module1.loadedDomainCount);
-            var error = Assert.Throws<c.ModuleLoadExceptionHandlerException>(() => Module1.Cleanup(null, loadError));
+            var error = Assert.Throws<CrtImplementationDetails.ModuleLoadExceptionHandlerException>(() => Module1.Cleanup(null, loadError));
             Assert.Same(loadError, error.InnerException);
             Assert.Equal("exit function", error.NestedException.Message);
             Assert.Equal(1, Module1.loadedDomainCount);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace c
+namespace CrtImplementationDetails
 {
     internal enum Progress
     {
@@ -68,7 +68,7 @@ namespace c
 
     internal struct LanguageSupport
     {
-        internal gn handle;
+        internal gcroot handle;
     }
 
     internal class ThisModule

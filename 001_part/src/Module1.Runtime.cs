@@ -30,7 +30,7 @@ internal partial class Module1
 
     static unsafe Module1()
     {
-        c.LanguageSupport languageSupport;
+        CrtImplementationDetails.LanguageSupport languageSupport;
         ConstructLanguageSupport(&languageSupport);
         try
         {
@@ -69,7 +69,7 @@ internal partial class Module1
         isNativeInitialized = true;
     }
 
-    internal static unsafe void InitializeModule(c.LanguageSupport* b)
+    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* b)
     {
         if (ShouldInitializeNative())
         {

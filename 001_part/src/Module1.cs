@@ -17,19 +17,19 @@ internal partial class Module1
     /// pointers to them.
     /// </summary>
     [FixedAddressValueType]
-    internal static c.Progress vtableProgress;
+    internal static CrtImplementationDetails.Progress vtableProgress;
     [FixedAddressValueType]
     internal static int uninitializedFlag;
     [FixedAddressValueType]
-    internal static c.Progress nativeProgress;
+    internal static CrtImplementationDetails.Progress nativeProgress;
     [FixedAddressValueType]
     internal static int isModuleLoaded;
     [FixedAddressValueType]
-    internal static c.Progress perProcessProgress;
+    internal static CrtImplementationDetails.Progress perProcessProgress;
     [FixedAddressValueType]
     internal static bool nativeInitializedFlag;
     [FixedAddressValueType]
-    internal static c.Progress perAppDomainProgress;
+    internal static CrtImplementationDetails.Progress perAppDomainProgress;
     /// <summary>
     /// The app-domain exit-list begin and end are stored encoded by EncodePointer, never as raw
     /// addresses.
@@ -434,24 +434,24 @@ internal partial class Module1
         return @new(_Bytes);
     }
 
-    internal static unsafe void DestroyStringAllocator(std.db* b)
+    internal static unsafe void DestroyStringAllocator(std._String_alloc* b)
     {
     }
 
-    internal static unsafe void DestroyStringPair(std.dc* b)
+    internal static unsafe void DestroyStringPair(std._Compressed_pair* b)
     {
     }
 
-    internal static unsafe void DestroyStringValue(std.dd* b)
+    internal static unsafe void DestroyStringValue(std._String_val* b)
     {
     }
 
-    internal static unsafe void DestroyStringBuffer(std.dd._Bxty* b)
+    internal static unsafe void DestroyStringBuffer(std._String_val._Bxty* b)
     {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool UsesHeapBuffer(std.dd* b)
+    internal static unsafe bool UsesHeapBuffer(std._String_val* b)
     {
         // In this 32-bit string layout the capacity sits at offset 20. A capacity of 16 or more
         // means the characters are on the heap and the first word points to them. Below 16 they
@@ -459,7 +459,7 @@ internal partial class Module1
         return 16u <= (uint)(*(int*)((byte*)b + 20));
     }
 
-    internal static unsafe sbyte* GetStringPointer(std.dd* b)
+    internal static unsafe sbyte* GetStringPointer(std._String_val* b)
     {
         sbyte* result = (sbyte*)b;
         if (16u <= (uint)(*(int*)((byte*)b + 20)))
@@ -470,36 +470,36 @@ internal partial class Module1
         return result;
     }
 
-    internal static unsafe std.dg* ConstructAllocator(std.dg* b, std.dg* _Al)
+    internal static unsafe std.allocator* ConstructAllocator(std.allocator* b, std.allocator* _Al)
     {
         return b;
     }
 
-    internal static unsafe std.dd* GetStringValueFromBase(std.db* b)
+    internal static unsafe std._String_val* GetStringValueFromBase(std._String_alloc* b)
     {
-        return (std.dd*)b;
+        return (std._String_val*)b;
     }
 
-    internal static unsafe std.dd* GetStringValueFromBaseConst(std.db* b)
+    internal static unsafe std._String_val* GetStringValueFromBaseConst(std._String_alloc* b)
     {
-        return (std.dd*)b;
+        return (std._String_val*)b;
     }
 
-    internal static unsafe std.dg* GetAllocatorFromBase(std.db* b)
+    internal static unsafe std.allocator* GetAllocatorFromBase(std._String_alloc* b)
     {
-        return (std.dg*)b;
+        return (std.allocator*)b;
     }
 
-    internal static unsafe std.dg* GetAllocatorFromBaseConst(std.db* b)
+    internal static unsafe std.allocator* GetAllocatorFromBaseConst(std._String_alloc* b)
     {
-        return (std.dg*)b;
+        return (std.allocator*)b;
     }
 
-    internal static unsafe void DestroyStringBase(std.db* b)
+    internal static unsafe void DestroyStringBase(std._String_alloc* b)
     {
     }
 
-    internal static unsafe uint MaxStringSize(std.bw* b)
+    internal static unsafe uint MaxStringSize(std.basic_string* b)
     {
         // String sizes are capped at int.MaxValue, while MaxAllocationSize allows uint.MaxValue.
         return 2147483647u;
@@ -524,7 +524,7 @@ internal partial class Module1
     /// Same split as Allocate: 4096 chars or more go through the aligned path, and a count of zero
     /// returns null.
     /// </summary>
-    internal static unsafe sbyte* AllocateChars(std.dg* b, uint _Count)
+    internal static unsafe sbyte* AllocateChars(std.allocator* b, uint _Count)
     {
         if (_Count >= 4096u)
         {
@@ -537,27 +537,27 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe std.dd* GetStringValueFromPair(std.dc* b)
+    internal static unsafe std._String_val* GetStringValueFromPair(std._Compressed_pair* b)
     {
-        return (std.dd*)b;
+        return (std._String_val*)b;
     }
 
-    internal static unsafe std.dd* GetStringValueFromPairConst(std.dc* b)
+    internal static unsafe std._String_val* GetStringValueFromPairConst(std._Compressed_pair* b)
     {
-        return (std.dd*)b;
+        return (std._String_val*)b;
     }
 
-    internal static unsafe std.dg* GetAllocatorFromPair(std.dc* b)
+    internal static unsafe std.allocator* GetAllocatorFromPair(std._Compressed_pair* b)
     {
-        return (std.dg*)b;
+        return (std.allocator*)b;
     }
 
-    internal static unsafe std.dg* GetAllocatorFromPairConst(std.dc* b)
+    internal static unsafe std.allocator* GetAllocatorFromPairConst(std._Compressed_pair* b)
     {
-        return (std.dg*)b;
+        return (std.allocator*)b;
     }
 
-    internal static unsafe uint MaxAllocationSize(std.dg* A_0)
+    internal static unsafe uint MaxAllocationSize(std.allocator* A_0)
     {
         return uint.MaxValue;
     }
@@ -588,11 +588,11 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe void DestroyPointer(std.dg* __unnamed000, sbyte** _Ptr)
+    internal static unsafe void DestroyPointer(std.allocator* __unnamed000, sbyte** _Ptr)
     {
     }
 
-    internal static unsafe void ConstructPointer(std.dg* __unnamed000, sbyte** _Ptr, sbyte** b)
+    internal static unsafe void ConstructPointer(std.allocator* __unnamed000, sbyte** _Ptr, sbyte** b)
     {
         *(int*)_Ptr = *(int*)b;
     }
@@ -614,12 +614,12 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe std.dd._Bxty* GetBuffer(std.dd._Bxty* b)
+    internal static unsafe std._String_val._Bxty* GetBuffer(std._String_val._Bxty* b)
     {
         return b;
     }
 
-    internal static unsafe std.dg* ForwardAllocator(std.dg* _Arg)
+    internal static unsafe std.allocator* ForwardAllocator(std.allocator* _Arg)
     {
         return _Arg;
     }
@@ -934,22 +934,22 @@ internal partial class Module1
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new c.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new c.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new c.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterModuleUninitializer(EventHandler handler)
     {
-        c.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [SecuritySafeCritical]
@@ -1006,36 +1006,36 @@ internal partial class Module1
 
     internal static void ResetPerAppDomainProgress()
     {
-        perAppDomainProgress = c.Progress.None;
+        perAppDomainProgress = CrtImplementationDetails.Progress.None;
     }
 
     internal static void ResetPerProcessProgress()
     {
-        perProcessProgress = c.Progress.None;
+        perProcessProgress = CrtImplementationDetails.Progress.None;
     }
 
     internal static void ResetVtableProgress()
     {
-        vtableProgress = c.Progress.None;
+        vtableProgress = CrtImplementationDetails.Progress.None;
     }
 
     internal static void ResetNativeProgress()
     {
-        nativeProgress = c.Progress.None;
+        nativeProgress = CrtImplementationDetails.Progress.None;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultDomain(c.LanguageSupport* b)
+    internal static unsafe void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* b)
     {
-        SetHandleString((gn*)b, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetHandleString((gcroot*)b, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         InitializeNative();
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void InitializeUninitializer(c.LanguageSupport* b)
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* b)
     {
-        SetHandleString((gn*)b, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleString((gcroot*)b, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new EventHandler(DomainUnload));
     }
 
@@ -1088,7 +1088,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void Cleanup(c.LanguageSupport* b, Exception innerException)
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* b, Exception innerException)
     {
         try
         {
@@ -1111,22 +1111,22 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe c.LanguageSupport* ConstructLanguageSupport(c.LanguageSupport* b)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* b)
     {
-        AllocHandle((gn*)b);
+        AllocHandle((gcroot*)b);
         return b;
     }
 
     [SecurityCritical]
-    internal static unsafe void DestroyLanguageSupport(c.LanguageSupport* b)
+    internal static unsafe void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* b)
     {
-        FreeHandle((gn*)b);
+        FreeHandle((gcroot*)b);
     }
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void Initialize(c.LanguageSupport* b)
+    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* b)
     {
         // flag records whether loadedDomainCount was actually incremented, so Cleanup undoes only
         // an increment that took place.
@@ -1137,7 +1137,7 @@ internal partial class Module1
             // Whatever message the handle holds when an exception reaches the catch becomes the
             // ModuleLoadException text. InitializeDefaultDomain and InitializeUninitializer each
             // set their own message before their step.
-            SetHandleString((gn*)b, "The C++ module failed to load.\n");
+            SetHandleString((gcroot*)b, "The C++ module failed to load.\n");
             // The empty try with the work in finally is the constrained-region pattern. Code in
             // finally is not cut short by a thread abort, so the increment and the flag stay in
             // step.
@@ -1158,12 +1158,12 @@ internal partial class Module1
             {
                 Cleanup(b, ex);
             }
-            ThrowModuleLoadException(GetHandleString((gn*)b), ex);
+            ThrowModuleLoadException(GetHandleString((gcroot*)b), ex);
         }
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GetHandleString(gn* b)
+    internal static unsafe string GetHandleString(gcroot* b)
     {
         // The first pointer-sized word of b holds a GCHandle, written by AllocHandle.
         IntPtr value = *(IntPtr*)b;
@@ -1173,7 +1173,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe gn* SetHandleString(gn* b, string t)
+    internal static unsafe gcroot* SetHandleString(gcroot* b, string t)
     {
         IntPtr value = *(IntPtr*)b;
         GCHandle gchandle = (GCHandle)value;
@@ -1183,7 +1183,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreeHandle(gn* b)
+    internal static unsafe void FreeHandle(gcroot* b)
     {
         IntPtr value = *(IntPtr*)b;
         GCHandle gchandle = (GCHandle)value;
@@ -1196,7 +1196,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe gn* AllocHandle(gn* b)
+    internal static unsafe gcroot* AllocHandle(gcroot* b)
     {
         // The handle starts with a null target; SetHandleString fills it in later.
         GCHandle gchandle = GCHandle.Alloc(null);
@@ -1454,7 +1454,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(c.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]

@@ -37,7 +37,7 @@ internal struct _EXCEPTION_POINTERS { }
 /// <summary>
 /// The slot of one GCHandle, written by Module1.AllocHandle.
 /// </summary>
-internal struct gn
+internal struct gcroot
 {
     internal System.IntPtr handle;
 }
@@ -54,16 +54,16 @@ namespace std
     internal struct _Container_base0 { }
     internal struct _Container_base12 { }
     internal struct _Iterator_base12 { }
-    internal struct db { }
-    internal struct dc { }
+    internal struct _String_alloc { }
+    internal struct _Compressed_pair { }
 
-    internal struct dd
+    internal struct _String_val
     {
         internal struct _Bxty { }
     }
 
-    internal struct dg { }
-    internal struct bw { }
+    internal struct allocator { }
+    internal struct basic_string { }
 }
 
 namespace charls
