@@ -69,15 +69,15 @@ internal partial class Module1
         isNativeInitialized = true;
     }
 
-    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* @this)
     {
         if (ShouldInitializeNative())
         {
-            InitializeDefaultDomain(b);
+            InitializeDefaultDomain(@this);
         }
         _initatexit_app_domain();
         isModuleLoaded = 1;
-        InitializeUninitializer(b);
+        InitializeUninitializer(@this);
     }
 
     internal static unsafe void UninitializeNative()

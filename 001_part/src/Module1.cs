@@ -335,11 +335,11 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void opj_warning_callback(sbyte* msg, void* __unnamed001)
+    internal static unsafe void opj_warning_callback(sbyte* msg, void* usr)
     {
     }
 
-    internal static unsafe void opj_info_callback(sbyte* msg, void* __unnamed001)
+    internal static unsafe void opj_info_callback(sbyte* msg, void* usr)
     {
     }
 
@@ -377,16 +377,16 @@ internal partial class Module1
         return _Where;
     }
 
-    internal static unsafe void DestroyExceptionPtr(std.exception_ptr* b)
+    internal static unsafe void DestroyExceptionPtr(std.exception_ptr* @this)
     {
-        __ExceptionPtrDestroy(b);
+        __ExceptionPtrDestroy(@this);
     }
 
     [SpecialName]
-    internal static unsafe std.exception_ptr* CopyExceptionPtr(std.exception_ptr* b, std.exception_ptr* _Rhs)
+    internal static unsafe std.exception_ptr* CopyExceptionPtr(std.exception_ptr* @this, std.exception_ptr* _Rhs)
     {
-        __ExceptionPtrCopy(b, _Rhs);
-        return b;
+        __ExceptionPtrCopy(@this, _Rhs);
+        return @this;
     }
 
     internal static int MaxInt32()
@@ -399,28 +399,28 @@ internal partial class Module1
         *_Left = *_Right;
     }
 
-    internal static unsafe void DestroyContainerBase0(std._Container_base0* b)
+    internal static unsafe void DestroyContainerBase0(std._Container_base0* @this)
     {
     }
 
     /// <summary>
-    /// Assignment sets the first word of b to 0 instead of copying it from A_0.
+    /// Assignment sets the first word of @this to 0 instead of copying it from _Right.
     /// </summary>
     [SpecialName]
-    internal static unsafe std._Container_base12* AssignContainerBase12(std._Container_base12* b, std._Container_base12* A_0)
+    internal static unsafe std._Container_base12* AssignContainerBase12(std._Container_base12* @this, std._Container_base12* _Right)
     {
-        *(int*)b = 0;
-        return b;
+        *(int*)@this = 0;
+        return @this;
     }
 
     /// <summary>
-    /// A null parent leaves b unchanged.
+    /// A null parent leaves @this unchanged.
     /// </summary>
-    internal static unsafe void AdoptContainer(std._Iterator_base12* b, std._Container_base12* _Parent)
+    internal static unsafe void AdoptContainer(std._Iterator_base12* @this, std._Container_base12* _Parent)
     {
         if (_Parent != null)
         {
-            *(int*)b = *(int*)_Parent;
+            *(int*)@this = *(int*)_Parent;
         }
     }
 
@@ -434,72 +434,72 @@ internal partial class Module1
         return @new(_Bytes);
     }
 
-    internal static unsafe void DestroyStringAllocator(std._String_alloc* b)
+    internal static unsafe void DestroyStringAllocator(std._String_alloc* @this)
     {
     }
 
-    internal static unsafe void DestroyStringPair(std._Compressed_pair* b)
+    internal static unsafe void DestroyStringPair(std._Compressed_pair* @this)
     {
     }
 
-    internal static unsafe void DestroyStringValue(std._String_val* b)
+    internal static unsafe void DestroyStringValue(std._String_val* @this)
     {
     }
 
-    internal static unsafe void DestroyStringBuffer(std._String_val._Bxty* b)
+    internal static unsafe void DestroyStringBuffer(std._String_val._Bxty* @this)
     {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool UsesHeapBuffer(std._String_val* b)
+    internal static unsafe bool UsesHeapBuffer(std._String_val* @this)
     {
         // In this 32-bit string layout the capacity sits at offset 20. A capacity of 16 or more
         // means the characters are on the heap and the first word points to them. Below 16 they
         // are stored inline in the first 16 bytes.
-        return 16u <= (uint)(*(int*)((byte*)b + 20));
+        return 16u <= (uint)(*(int*)((byte*)@this + 20));
     }
 
-    internal static unsafe sbyte* GetStringPointer(std._String_val* b)
+    internal static unsafe sbyte* GetStringPointer(std._String_val* @this)
     {
-        sbyte* result = (sbyte*)b;
-        if (16u <= (uint)(*(int*)((byte*)b + 20)))
+        sbyte* result = (sbyte*)@this;
+        if (16u <= (uint)(*(int*)((byte*)@this + 20)))
         {
             // Heap case: the first word is the character pointer.
-            result = (sbyte*)(*(int*)b);
+            result = (sbyte*)(*(int*)@this);
         }
         return result;
     }
 
-    internal static unsafe std.allocator* ConstructAllocator(std.allocator* b, std.allocator* _Al)
+    internal static unsafe std.allocator* ConstructAllocator(std.allocator* @this, std.allocator* _Al)
     {
-        return b;
+        return @this;
     }
 
-    internal static unsafe std._String_val* GetStringValueFromBase(std._String_alloc* b)
+    internal static unsafe std._String_val* GetStringValueFromBase(std._String_alloc* @this)
     {
-        return (std._String_val*)b;
+        return (std._String_val*)@this;
     }
 
-    internal static unsafe std._String_val* GetStringValueFromBaseConst(std._String_alloc* b)
+    internal static unsafe std._String_val* GetStringValueFromBaseConst(std._String_alloc* @this)
     {
-        return (std._String_val*)b;
+        return (std._String_val*)@this;
     }
 
-    internal static unsafe std.allocator* GetAllocatorFromBase(std._String_alloc* b)
+    internal static unsafe std.allocator* GetAllocatorFromBase(std._String_alloc* @this)
     {
-        return (std.allocator*)b;
+        return (std.allocator*)@this;
     }
 
-    internal static unsafe std.allocator* GetAllocatorFromBaseConst(std._String_alloc* b)
+    internal static unsafe std.allocator* GetAllocatorFromBaseConst(std._String_alloc* @this)
     {
-        return (std.allocator*)b;
+        return (std.allocator*)@this;
     }
 
-    internal static unsafe void DestroyStringBase(std._String_alloc* b)
+    internal static unsafe void DestroyStringBase(std._String_alloc* @this)
     {
     }
 
-    internal static unsafe uint MaxStringSize(std.basic_string* b)
+    internal static unsafe uint MaxStringSize(std.basic_string* @this)
     {
         // String sizes are capped at int.MaxValue, while MaxAllocationSize allows uint.MaxValue.
         return 2147483647u;
@@ -524,7 +524,7 @@ internal partial class Module1
     /// Same split as Allocate: 4096 chars or more go through the aligned path, and a count of zero
     /// returns null.
     /// </summary>
-    internal static unsafe sbyte* AllocateChars(std.allocator* b, uint _Count)
+    internal static unsafe sbyte* AllocateChars(std.allocator* @this, uint _Count)
     {
         if (_Count >= 4096u)
         {
@@ -537,27 +537,27 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe std._String_val* GetStringValueFromPair(std._Compressed_pair* b)
+    internal static unsafe std._String_val* GetStringValueFromPair(std._Compressed_pair* @this)
     {
-        return (std._String_val*)b;
+        return (std._String_val*)@this;
     }
 
-    internal static unsafe std._String_val* GetStringValueFromPairConst(std._Compressed_pair* b)
+    internal static unsafe std._String_val* GetStringValueFromPairConst(std._Compressed_pair* @this)
     {
-        return (std._String_val*)b;
+        return (std._String_val*)@this;
     }
 
-    internal static unsafe std.allocator* GetAllocatorFromPair(std._Compressed_pair* b)
+    internal static unsafe std.allocator* GetAllocatorFromPair(std._Compressed_pair* @this)
     {
-        return (std.allocator*)b;
+        return (std.allocator*)@this;
     }
 
-    internal static unsafe std.allocator* GetAllocatorFromPairConst(std._Compressed_pair* b)
+    internal static unsafe std.allocator* GetAllocatorFromPairConst(std._Compressed_pair* @this)
     {
-        return (std.allocator*)b;
+        return (std.allocator*)@this;
     }
 
-    internal static unsafe uint MaxAllocationSize(std.allocator* A_0)
+    internal static unsafe uint MaxAllocationSize(std.allocator* @this)
     {
         return uint.MaxValue;
     }
@@ -588,13 +588,13 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe void DestroyPointer(std.allocator* __unnamed000, sbyte** _Ptr)
+    internal static unsafe void DestroyPointer(std.allocator* @this, sbyte** _Ptr)
     {
     }
 
-    internal static unsafe void ConstructPointer(std.allocator* __unnamed000, sbyte** _Ptr, sbyte** b)
+    internal static unsafe void ConstructPointer(std.allocator* @this, sbyte** _Ptr, sbyte** _Val)
     {
-        *(int*)_Ptr = *(int*)b;
+        *(int*)_Ptr = *(int*)_Val;
     }
 
     /// <summary>
@@ -614,9 +614,9 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe std._String_val._Bxty* GetBuffer(std._String_val._Bxty* b)
+    internal static unsafe std._String_val._Bxty* GetBuffer(std._String_val._Bxty* @this)
     {
-        return b;
+        return @this;
     }
 
     internal static unsafe std.allocator* ForwardAllocator(std.allocator* _Arg)
@@ -690,7 +690,7 @@ internal partial class Module1
     /// Nothing to set up per stream; the read position and pending data live in the source manager
     /// fields used by the fill and skip callbacks.
     /// </summary>
-    internal static unsafe void Jpeg12InitSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg12InitSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -745,20 +745,20 @@ internal partial class Module1
     internal static unsafe void Jpeg12SkipInputData(jpeg_decompress_struct* cinfo, int num_bytes)
     {
         Dicom.Imaging.Codec.Jpeg.IJG12.SourceManagerStruct* source = (Dicom.Imaging.Codec.Jpeg.IJG12.SourceManagerStruct*)(*(int*)((void*)((uint)cinfo + 24u)));
-        uint num = (uint)(*(int*)((void*)((uint)source + 4u)));
-        if (num < (uint)num_bytes)
+        uint available = (uint)(*(int*)((void*)((uint)source + 4u)));
+        if (available < (uint)num_bytes)
         {
-            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)num;
-            (*(int*)source) = *(int*)source + (int)num;
+            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)available;
+            (*(int*)source) = *(int*)source + (int)available;
             (*(int*)((void*)((uint)source + 4u))) = 0;
             return;
         }
-        (*(int*)((void*)((uint)source + 4u))) = (int)num - num_bytes;
+        (*(int*)((void*)((uint)source + 4u))) = (int)available - num_bytes;
         (*(int*)source) = *(int*)source + num_bytes;
         (*(int*)((void*)((uint)source + 28u))) = 0;
     }
 
-    internal static unsafe void Jpeg12TermSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg12TermSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -786,7 +786,7 @@ internal partial class Module1
         return J_COLOR_SPACE.JCS_UNKNOWN;
     }
 
-    internal static unsafe void Jpeg16InitSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg16InitSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -830,20 +830,20 @@ internal partial class Module1
     internal static unsafe void Jpeg16SkipInputData(jpeg_decompress_struct* cinfo, int num_bytes)
     {
         Dicom.Imaging.Codec.Jpeg.IJG16.SourceManagerStruct* source = (Dicom.Imaging.Codec.Jpeg.IJG16.SourceManagerStruct*)(*(int*)((void*)((uint)cinfo + 24u)));
-        uint num = (uint)(*(int*)((void*)((uint)source + 4u)));
-        if (num < (uint)num_bytes)
+        uint available = (uint)(*(int*)((void*)((uint)source + 4u)));
+        if (available < (uint)num_bytes)
         {
-            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)num;
-            (*(int*)source) = *(int*)source + (int)num;
+            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)available;
+            (*(int*)source) = *(int*)source + (int)available;
             (*(int*)((void*)((uint)source + 4u))) = 0;
             return;
         }
-        (*(int*)((void*)((uint)source + 4u))) = (int)num - num_bytes;
+        (*(int*)((void*)((uint)source + 4u))) = (int)available - num_bytes;
         (*(int*)source) = *(int*)source + num_bytes;
         (*(int*)((void*)((uint)source + 28u))) = 0;
     }
 
-    internal static unsafe void Jpeg16TermSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg16TermSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -871,7 +871,7 @@ internal partial class Module1
         return J_COLOR_SPACE.JCS_UNKNOWN;
     }
 
-    internal static unsafe void Jpeg8InitSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg8InitSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -915,20 +915,20 @@ internal partial class Module1
     internal static unsafe void Jpeg8SkipInputData(jpeg_decompress_struct* cinfo, int num_bytes)
     {
         Dicom.Imaging.Codec.Jpeg.IJG8.SourceManagerStruct* source = (Dicom.Imaging.Codec.Jpeg.IJG8.SourceManagerStruct*)(*(int*)((void*)((uint)cinfo + 24u)));
-        uint num = (uint)(*(int*)((void*)((uint)source + 4u)));
-        if (num < (uint)num_bytes)
+        uint available = (uint)(*(int*)((void*)((uint)source + 4u)));
+        if (available < (uint)num_bytes)
         {
-            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)num;
-            (*(int*)source) = *(int*)source + (int)num;
+            (*(int*)((void*)((uint)source + 28u))) = num_bytes - (int)available;
+            (*(int*)source) = *(int*)source + (int)available;
             (*(int*)((void*)((uint)source + 4u))) = 0;
             return;
         }
-        (*(int*)((void*)((uint)source + 4u))) = (int)num - num_bytes;
+        (*(int*)((void*)((uint)source + 4u))) = (int)available - num_bytes;
         (*(int*)source) = *(int*)source + num_bytes;
         (*(int*)((void*)((uint)source + 28u))) = 0;
     }
 
-    internal static unsafe void Jpeg8TermSource(jpeg_decompress_struct* A_0)
+    internal static unsafe void Jpeg8TermSource(jpeg_decompress_struct* cinfo)
     {
     }
 
@@ -1025,17 +1025,17 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* @this)
     {
-        SetHandleString((gcroot*)b, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetHandleString((gcroot*)@this, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         InitializeNative();
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* @this)
     {
-        SetHandleString((gcroot*)b, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleString((gcroot*)@this, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new EventHandler(DomainUnload));
     }
 
@@ -1067,7 +1067,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [PrePrepareMethod]
-    internal static void DomainUnload(object A_0, EventArgs A_1)
+    internal static void DomainUnload(object sender, EventArgs e)
     {
         // isModuleLoaded must be set, and the Exchange lets only the first caller through. The
         // exit callbacks therefore run at most once even if unload is raised again.
@@ -1076,9 +1076,9 @@ internal partial class Module1
             // loadedDomainCount is decremented before the callbacks run, but UninitializeNative is
             // called only afterwards, and only by the caller that brought loadedDomainCount to
             // zero.
-            bool flag = (Interlocked.Decrement(ref loadedDomainCount) == 0);
+            bool lastDomain = Interlocked.Decrement(ref loadedDomainCount) == 0;
             InvokeAppExitCallback();
-            if (flag)
+            if (lastDomain)
             {
                 UninitializeNative();
             }
@@ -1088,16 +1088,16 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* b, Exception innerException)
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* @this, Exception innerException)
     {
         try
         {
             // Mirrors DomainUnload for a failed load: undo the increment made in Initialize, run
             // the exit callbacks, and call UninitializeNative only when loadedDomainCount reaches
             // zero.
-            bool flag = (Interlocked.Decrement(ref loadedDomainCount) == 0);
+            bool lastDomain = Interlocked.Decrement(ref loadedDomainCount) == 0;
             InvokeAppExitCallback();
-            if (flag)
+            if (lastDomain)
             {
                 UninitializeNative();
             }
@@ -1111,36 +1111,35 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* @this)
     {
-        AllocHandle((gcroot*)b);
-        return b;
+        AllocHandle((gcroot*)@this);
+        return @this;
     }
 
     [SecurityCritical]
-    internal static unsafe void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* @this)
     {
-        FreeHandle((gcroot*)b);
+        FreeHandle((gcroot*)@this);
     }
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* b)
+    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* @this)
     {
-        // flag records whether loadedDomainCount was actually incremented, so Cleanup undoes only
-        // an increment that took place.
-        bool flag = false;
+        // incremented records whether loadedDomainCount was actually raised, so Cleanup undoes
+        // only an increment that took place.
+        bool incremented = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
             // Whatever message the handle holds when an exception reaches the catch becomes the
             // ModuleLoadException text. InitializeDefaultDomain and InitializeUninitializer each
             // set their own message before their step.
-            SetHandleString((gcroot*)b, "The C++ module failed to load.\n");
+            SetHandleString((gcroot*)@this, "The C++ module failed to load.\n");
             // The empty try with the work in finally is the constrained-region pattern. Code in
-            // finally is not cut short by a thread abort, so the increment and the flag stay in
-            // step.
+            // finally is not cut short by a thread abort, so the increment and its flag stay in step.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
@@ -1148,61 +1147,61 @@ internal partial class Module1
             finally
             {
                 Interlocked.Increment(ref loadedDomainCount);
-                flag = true;
+                incremented = true;
             }
-            InitializeModule(b);
+            InitializeModule(@this);
         }
         catch (Exception ex)
         {
-            if (flag)
+            if (incremented)
             {
-                Cleanup(b, ex);
+                Cleanup(@this, ex);
             }
-            ThrowModuleLoadException(GetHandleString((gcroot*)b), ex);
+            ThrowModuleLoadException(GetHandleString((gcroot*)@this), ex);
         }
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GetHandleString(gcroot* b)
+    internal static unsafe string GetHandleString(gcroot* @this)
     {
-        // The first pointer-sized word of b holds a GCHandle, written by AllocHandle.
-        IntPtr value = *(IntPtr*)b;
+        // The first pointer-sized word of @this holds a GCHandle, written by AllocHandle.
+        IntPtr value = *(IntPtr*)@this;
         GCHandle gchandle = (GCHandle)value;
         return (string)gchandle.Target;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe gcroot* SetHandleString(gcroot* b, string t)
+    internal static unsafe gcroot* SetHandleString(gcroot* @this, string target)
     {
-        IntPtr value = *(IntPtr*)b;
+        IntPtr value = *(IntPtr*)@this;
         GCHandle gchandle = (GCHandle)value;
-        gchandle.Target = t;
-        return b;
+        gchandle.Target = target;
+        return @this;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreeHandle(gcroot* b)
+    internal static unsafe void FreeHandle(gcroot* @this)
     {
-        IntPtr value = *(IntPtr*)b;
+        IntPtr value = *(IntPtr*)@this;
         GCHandle gchandle = (GCHandle)value;
         // The word is zeroed after Free so it no longer names a released handle. Each AllocHandle
         // needs exactly one FreeHandle, as ConstructLanguageSupport and DestroyLanguageSupport
         // pair them.
         gchandle.Free();
-        *(IntPtr*)b = IntPtr.Zero;
+        *(IntPtr*)@this = IntPtr.Zero;
     }
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe gcroot* AllocHandle(gcroot* b)
+    internal static unsafe gcroot* AllocHandle(gcroot* @this)
     {
         // The handle starts with a null target; SetHandleString fills it in later.
         GCHandle gchandle = GCHandle.Alloc(null);
         IntPtr value = (IntPtr)gchandle;
-        *(IntPtr*)b = value;
-        return b;
+        *(IntPtr*)@this = value;
+        return @this;
     }
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
