@@ -391,7 +391,7 @@ internal partial class Module1
 
     internal static int MaxInt32()
     {
-        return 2147483647;
+        return int.MaxValue;
     }
 
     internal static unsafe void AssignChar(sbyte* _Left, sbyte* _Right)
@@ -502,7 +502,7 @@ internal partial class Module1
     internal static unsafe uint MaxStringSize(std.basic_string* @this)
     {
         // String sizes are capped at int.MaxValue, while MaxAllocationSize allows uint.MaxValue.
-        return 2147483647u;
+        return int.MaxValue;
     }
 
     internal static unsafe uint* MaxOf(uint* _Left, uint* _Right)
@@ -633,19 +633,12 @@ internal partial class Module1
     {
         // Adding 35 wraps for sizes near uint.MaxValue. The check below then saturates the request
         // to uint.MaxValue instead of asking for a tiny block.
-        uint num = _Bytes + 35u;
-        uint num2;
-        if (num > _Bytes)
+        uint size = _Bytes + 35u;
+        if (size <= _Bytes)
         {
-            num2 = num;
+            size = uint.MaxValue;
         }
-        else
-        {
-            num2 = 4294967295u;
-        }
-
-        num = num2;
-        uint block = (uint)@new(num);
+        uint block = (uint)@new(size);
         // A null block goes to _invalid_parameter_noinfo_noreturn; the null return after it is
         // reached only if that call comes back.
         if (block == 0)
@@ -656,7 +649,7 @@ internal partial class Module1
         // Masking with ~31 rounds down to a multiple of 32. Example: block 0x1004 plus 35 is
         // 0x1027, masked to 0x1020, and the original pointer is written at 0x101C. The result is
         // always at least block + 4, so the stored word lies inside the allocation.
-        byte* aligned = (byte*)((block + 35u) & 4294967264u);
+        byte* aligned = (byte*)((block + 35u) & ~31u);
         *(int*)(aligned - 4) = (int)block;
         return aligned;
     }
@@ -980,7 +973,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldInitializeNative()
     {
-        return (HasProcessExitList() && !processExitListInitialized) || (HasNativeRuntime() && !nativeStartupInitialized && (int)(__scrt_current_native_startup_state) == 0);
+        return (HasProcessExitList() && !processExitListInitialized) || (HasNativeRuntime() && !nativeStartupInitialized && __scrt_current_native_startup_state == __scrt_native_startup_state.not_initialized);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1229,7 +1222,7 @@ internal partial class Module1
     internal static unsafe void SetLockHandle(object value)
     {
         // lockHandle is cleared before SetLockObject stores the new object.
-        lockHandle = (void*)0;
+        lockHandle = null;
         SetLockObject(value);
     }
 
@@ -1335,7 +1328,6 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
     {
-        bool flag = true;
         delegate*<void> result = null;
         if (func == null)
         {
@@ -1343,7 +1335,7 @@ internal partial class Module1
         }
         // TryEnterLock returns false without blocking when no lock exists; registration then fails
         // with -1.
-        if (TryEnterLock() == flag)
+        if (TryEnterLock())
         {
             try
             {
@@ -1414,11 +1406,10 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_m()
     {
-        bool flag = true;
         int result = 0;
         // The list is set up only when a lock exists after taking the reference; otherwise 0 is
         // returned and the list fields stay unset.
-        if (AcquireLockReference() == flag)
+        if (AcquireLockReference())
         {
             // 128 bytes hold 32 four-byte entries, matching the capacity stored below. An empty
             // list starts with begin equal to end.
@@ -1435,9 +1426,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool flag = true;
-        int result;
-        if (AcquireLockReference() == flag)
+        if (AcquireLockReference())
         {
             // 128 bytes hold 32 four-byte entries, matching __exit_list_size_app_domain. The list
             // starts empty with begin equal to end.
@@ -1446,8 +1435,7 @@ internal partial class Module1
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;
         }
-        result = 1;
-        return result;
+        return 1;
     }
 
     [DebuggerStepThrough]
